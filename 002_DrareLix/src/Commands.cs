@@ -1,0 +1,306 @@
+using RenbeTo;
+using ForgeManager;
+
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace DrareLix
+{
+    public class Commands
+    {
+        public static SurfaceImporterSettings _surfaceSettings = new SurfaceImporterSettings();
+        public static string _jobDesc;
+        public static string _sourceFilePath;
+        public static bool _exportToInroads;
+        public static SourceFileType _sourceFileType;
+        public static UnitType _UnitType;
+
+        /// <summary>
+        /// Reuses an existing token session and only shows the login dialog when none is active.
+        /// Returns false if the user closes the dialog without signing in.
+        /// </summary>
+        private static bool Login()
+        {
+            if (BelretecForgeTokenManager.Instance.IsLoggedIn() == true)
+                return true;
+
+            LoginForm loginForm = new LoginForm();
+            loginForm.ShowDialog();
+            if(loginForm.IsLoggedIn == false)
+                return false;
+            return true;
+        }
+      
+        public static void BelretecImportFromGEOPAK()
+        {
+            if (Login() == false)
+                return;
+
+            UnitType unit = getUnitType();
+            if (UnitType.NA == unit)
+            {
+                return;
+            }
+
+            // Any extension other than ".tin" is sent as a multi-file COGO job; the comparison is
+            // lower-cased so ".TIN" also matches.
+            string extension1 = System.IO.Path.GetExtension(_sourceFilePath).ToLower();
+            JobType jobType = JobType.MultipleGeoPakCogoToCivil;
+            if (extension1 == ".tin")
+            {
+                jobType = JobType.GeoPakSurfaceToCivil;
+            }
+
+            // Only this GEOPAK path attaches a client file record; the path is stored encrypted
+            // and the hash is left empty.
+            ClientFileInfo clientFileInfo = new ClientFileInfo
+            {
+                FullPath = Utilities.GetEncryptedText(_sourceFilePath),
+                md5 = ""
+            };
+
+            // assemble jobSetting.
+            JobSettings jobSetting = new JobSettings
+            {
+                JobType = jobType,
+                UnitType = unit,
+                SurfaceImporterSettings = new SurfaceImporterSettings(_surfaceSettings),
+                Description = Utilities.GetEncryptedText(System.IO.Path.GetFileName(_sourceFilePath)),
+                ClientFileInfo = clientFileInfo
+            };
+
+            DrareLixImplement(_sourceFilePath, jobSetting);
+        }
+
+        public static void BelretecImportFromInRoads()
+        {
+            if (Login() == false)
+                return;
+
+            UnitType unit = getUnitType();
+            if (UnitType.NA == unit)
+            {
+                return;
+            }
+
+            // Any extension other than ".dtm" is treated as an InRoads COGO job.
+            string extension1 = System.IO.Path.GetExtension(_sourceFilePath).ToLower();
+            JobType jobType = JobType.InRoadsCogoToCivil;
+            if (extension1 == ".dtm")
+            {
+                jobType = JobType.InRoadsSurfaceToCivil;
+            }
+
+            // assemble jobSetting.
+            JobSettings jobSetting = new JobSettings
+            {
+                JobType = jobType,
+                UnitType = unit,
+                SurfaceImporterSettings = new SurfaceImporterSettings(_surfaceSettings),
+                Description = Utilities.GetEncryptedText(System.IO.Path.GetFileName(_sourceFilePath))
+            };
+
+            DrareLixImplement(_sourceFilePath, jobSetting);
+        }
+
+        /// <summary>
+        /// Routes on _sourceFileType and _exportToInroads, which must be set before the call; a
+        /// type with no case does nothing.
+        /// </summary>
+        public static void DoUploadSourceFile()
+        {
+            switch (_sourceFileType)
+            {
+                case SourceFileType.dwg:
+                    if (_exportToInroads == true)
+                        BelretecExportToInRoads();
+                    else
+                        BelretecExportToGEOPAK();
+                    break;
+                case SourceFileType.dtm:
+                case SourceFileType.alg:
+                    BelretecImportFromInRoads();
+                    break;
+
+                case SourceFileType.tin:
+                case SourceFileType.gpk:
+                    BelretecImportFromGEOPAK();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Returns an empty string for JobType.None or any type not listed. Both COGO variants
+        /// share one label.
+        /// </summary>
+        public static string ConvertJobTypeToString(JobType jobType)
+        {
+            string jobDesc = string.Empty;
+
+            switch (jobType)
+            {
+                case JobType.GeoPakSurfaceToCivil:
+                    jobDesc = Resource.JobMonitor_JobType_GeoPakSurfaceToCivil;
+                    break;
+                case JobType.GeoPakCogoToCivil:
+                    jobDesc = Resource.JobMonitor_JobType_GeoPakCogoToCivil;
+                    break;
+                // Shown with the single-file GEOPAK COGO label, so the monitor does not
+                // distinguish them.
+                case JobType.MultipleGeoPakCogoToCivil:
+                    jobDesc = Resource.JobMonitor_JobType_GeoPakCogoToCivil;
+                    break;
+
+                case JobType.InRoadsSurfaceToCivil:
+                    jobDesc = Resource.JobMonitor_JobType_InRoadsSurfaceToCivil;
+                    break;
+                case JobType.InRoadsCogoToCivil:
+                    jobDesc = Resource.JobMonitor_JobType_InRoadsCogoToCivil;
+                    break;
+
+                case JobType.CivilToGeopak:
+                    jobDesc = Resource.JobMonitor_JobType_CivilToGeopak;
+                    break;
+                case JobType.CivilToInRoads:
+                    jobDesc = Resource.JobMonitor_JobType_CivilToInRoads;
+                    break;
+            }
+            return jobDesc;
+        }
+
+        public static string GetJogDesc()
+        {
+            return ConvertJobTypeToString(GetJobType());
+        }
+
+        /// <summary>
+        /// Maps by file type alone. Unlike the import paths, ".gpk" maps to the single-file COGO
+        /// type, so the label can differ from the job actually submitted for the same file.
+        /// </summary>
+        private static JobType GetJobType()
+        {
+            switch (_sourceFileType)
+            {
+                case SourceFileType.dwg:
+                    if (_exportToInroads == true)
+                        return JobType.CivilToInRoads;
+
+                    return JobType.CivilToGeopak;
+                case SourceFileType.dtm:
+                    return JobType.InRoadsSurfaceToCivil;
+
+                case SourceFileType.alg:
+                    return JobType.InRoadsCogoToCivil;
+
+                case SourceFileType.gpk:
+                    return JobType.GeoPakCogoToCivil;
+
+                case SourceFileType.tin:
+                    return JobType.GeoPakSurfaceToCivil;
+            }
+
+            return JobType.None;
+        }
+
+        public static void BelretecExportToGEOPAK()
+        {
+            if (Login() == false)
+                return;
+
+            // Exports carry no unit and default surface settings; the unit selection is bypassed
+            // here.
+            JobSettings jobSetting = new JobSettings
+            {
+                JobType = JobType.CivilToGeopak,
+                UnitType = UnitType.NA,
+                SurfaceImporterSettings = new SurfaceImporterSettings(),
+                Description = Utilities.GetEncryptedText(System.IO.Path.GetFileName(_sourceFilePath)),
+            };
+
+            DrareLixImplement(_sourceFilePath, jobSetting);
+        }
+
+        public static void BelretecExportToInRoads()
+        {
+            if (Login() == false)
+                return;
+
+            JobSettings jobSetting = new JobSettings
+            {
+                JobType = JobType.CivilToInRoads,
+                UnitType = UnitType.NA,
+                SurfaceImporterSettings = new SurfaceImporterSettings(),
+
+                Description = Utilities.GetEncryptedText(System.IO.Path.GetFileName(_sourceFilePath)),
+            };
+
+            DrareLixImplement(_sourceFilePath, jobSetting);
+        }
+
+        public static void ShowAboutBox()
+        {
+            UI.AboutBoxForm aboutForm = new UI.AboutBoxForm();
+            aboutForm.ShowDialog();
+        }
+
+        /// <summary>
+        /// Wraps a single file and its settings in the dictionary the job form expects. A duplicate
+        /// key cannot arise because only one entry is added.
+        /// </summary>
+        public static void DrareLixImplement(string filePath, JobSettings jobSetting)
+        {
+            Dictionary<string, JobSettings> jobs = new Dictionary<string, JobSettings>
+            {
+                { filePath , jobSetting }
+            };
+
+            UI.CreateJobForm createJobForm = new UI.CreateJobForm(jobs);
+
+            createJobForm.ShowDialog();
+        }
+
+        private static UnitType getUnitType()
+        {
+            return _UnitType;
+        }
+
+        /// <summary>
+        /// Stays null until something assigns a path; File.Exists returns false for null, so the
+        /// delete is then skipped.
+        /// </summary>
+        public static string _profileImagePath = null;
+        public static void DeleteProfileImage()
+        {
+            try
+            {
+                if (System.IO.File.Exists(_profileImagePath))
+                {
+                    System.IO.File.Delete(_profileImagePath);
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+        public static void ShowJobMonitor()
+        {
+            if (Login() == false)
+                return;
+
+            UI.JobMonitor jobMonitor = new UI.JobMonitor();
+
+            UI.MainUi mainUi = new UI.MainUi();
+            // Clears the panel first so the monitor is its only child, then docks it to fill the
+            // dialog.
+            mainUi.mainPanel.Controls.Clear();
+            mainUi.mainPanel.AutoSize = true;
+            jobMonitor.AutoSize = true;
+            mainUi.mainPanel.Controls.Add(jobMonitor);
+            jobMonitor.Dock = DockStyle.Fill;
+            mainUi.ShowDialog();
+        }
+    }
+}
