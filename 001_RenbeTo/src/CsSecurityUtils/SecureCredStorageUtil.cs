@@ -88,7 +88,9 @@ namespace CsSecurityUtils
                 aesProvider.GenerateIV();
                 byte[] iv = aesProvider.IV;
 
-                using (var encryptor = aesProvider.CreateEncryptor(aesProvider.Key, iv))
+                // The chaining value is zero, so the random IV, encrypted as the first block, is
+                // what chains the data; chaining from the IV itself would cancel it out.
+                using (var encryptor = aesProvider.CreateEncryptor(aesProvider.Key, new byte[IV_LEN]))
                 using (MemoryStream ms = new MemoryStream()) {
                     using (CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write)) {
                         using (BinaryWriter writer = new BinaryWriter(cs)) {
