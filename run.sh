@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # One entry point for this repository. See README.md.
 #   bash run.sh test   installs what is missing, builds everything and runs all tests
-set -eu
+set -euo pipefail
 cd "$(dirname "$0")"
 
 setup() {

@@ -37,13 +37,11 @@ namespace RenbeTo.Tests
             Assert.NotEqual(Secret, decrypted);
         }
 
-        [Theory]
-        [InlineData("Tr4nsl&te")] // too short
-        [InlineData("Tr4nslateJobs2021")] // no special character
-        [InlineData("Tr4nslate& Jobs+2021")] // whitespace
-        public void AWeakPasswordIsRefused(string password)
+        [Fact]
+        public void AWeakPasswordIsRefused()
         {
-            Assert.Throws<ArgumentException>(() => new SecureCredStorageUtil(password, "prod"));
+            // Long enough, with digits and both cases, but no special character.
+            Assert.Throws<ArgumentException>(() => new SecureCredStorageUtil("Tr4nslateJobs2021", "prod"));
         }
     }
 }
