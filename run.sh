@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # One entry point for this repository. See README.md.
-#   bash run.sh test   installs what is missing, builds everything and runs all tests
+#   bash run.sh test      installs what is missing, builds everything and runs all tests
+#   bash run.sh service   the same install and build, then starts the service stand-in
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -37,5 +38,6 @@ run_tests() {
 
 case "${1:-}" in
     test) setup; build; run_tests ;;
-    *) echo "usage: bash run.sh test" >&2; exit 2 ;;
+    service) setup; build; exec mono stubs/ForgeService/bin/Release/net48/ForgeService.exe ;;
+    *) echo "usage: bash run.sh test|service" >&2; exit 2 ;;
 esac

@@ -137,7 +137,7 @@ namespace ForgeManager
                 {
                     foreach (ForgeJob forgeJob in myJobDetails)
                     {
-                        if (forgeJob.State <= JobState.inprogress)
+                        if (forgeJob.State <= JobState.Busy)
                         {
                             ForgeJob newForgeJob = GetForgeJobFromManifest(forgeJob.Id);
 
@@ -170,7 +170,7 @@ namespace ForgeManager
             foreach (string jobId in jobs)
             {
                 ForgeJob forgeJob = myJobDetails.Find((p) => { return p.Id == jobId; });
-                if (forgeJob != null && forgeJob.State <= JobState.inprogress)
+                if (forgeJob != null && forgeJob.State <= JobState.Busy)
                 {
                     ForgeJob newForgeJob = GetForgeJobFromManifest(jobId);
 
@@ -203,19 +203,19 @@ namespace ForgeManager
                 switch (job.Status.ToLower())
                 {
                     case "success":
-                        forgeJob.State = JobState.complete;
+                        forgeJob.State = JobState.Complete;
                         break;
                     case "failed":
-                        forgeJob.State = JobState.error;
+                        forgeJob.State = JobState.Aborted;
                         break;
                     case "pending":
-                        forgeJob.State = JobState.pending;
+                        forgeJob.State = JobState.Queued;
                         break;
                     case "inprogress":
-                        forgeJob.State = JobState.inprogress;
+                        forgeJob.State = JobState.Busy;
                         break;
                     case "timeout":
-                        forgeJob.State = JobState.cancelled;
+                        forgeJob.State = JobState.Cancelled;
                         break;
                     default:
                         break;
