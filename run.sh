@@ -30,7 +30,7 @@ run_tests() {
     local rc=0
     xvfb-run -a mono "$runner" tests/*/bin/Release/net48/*.Tests.dll -noappdomain 2>&1 | tee "$log" || rc=$?
     # The closing line in the plain form: N passed, N failed, N skipped.
-    sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$log" |
+    sed -n 's/.*Total: *\([0-9]*\), Errors: *\([0-9]*\), Failed: *\([0-9]*\), Skipped: *\([0-9]*\).*/\1 \2 \3 \4/p' "$log" |
         awk '{t += $1; e += $2; f += $3; s += $4} END {printf "tests: %d passed, %d failed, %d skipped\n", t - f - s, f + e, s}'
     rm -f "$log"
     return $rc
