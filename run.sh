@@ -2,12 +2,14 @@
 # One entry point for this repository. See README.md.
 #   bash run.sh test      installs what is missing, builds everything and runs all tests
 #   bash run.sh service   the same install and build, then starts the service stand-in
+#   bash run.sh start     the same, then the service stand-in and the program (under xvfb-run
+#                         when there is no display); the service stops with the program
 set -euo pipefail
 cd "$(dirname "$0")"
 
 setup() {
     local missing=()
-    for pkg in mono-devel libgdiplus xvfb xauth; do
+    for pkg in mono-devel libgdiplus xvfb xauth gcc; do
         dpkg -s "$pkg" >/dev/null 2>&1 || missing+=("$pkg")
     done
     if [ ${#missing[@]} -gt 0 ]; then
@@ -39,5 +41,12 @@ run_tests() {
 case "${1:-}" in
     test) setup; build; run_tests ;;
     service) setup; build; exec mono stubs/ForgeService/bin/Release/net48/ForgeService.exe ;;
-    *) echo "usage: bash run.sh test|service" >&2; exit 2 ;;
+    start)
+        setup; build
+        mono stubs/ForgeService/bin/Release/net48/ForgeService.exe &
+        service=$!
+        trap 'kill $service' EXIT
+        program=002_DrareLix/bin/Release/net48/DrareLix.exe
+        if [ -n "${DISPLAY:-}" ]; then mono "$program"; else xvfb-run -a -s "-screen 0 1280x900x24" mono "$program"; fi ;;
+    *) echo "usage: bash run.sh test|service|start" >&2; exit 2 ;;
 esac

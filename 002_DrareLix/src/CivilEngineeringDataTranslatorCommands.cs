@@ -45,7 +45,7 @@ namespace DrareLix
             var config = A360.Common.Config.GetA360Configuration();
 
             var env = config.AppSettings.Settings["environment"].Value;
-            string key = "YOUR_SECURITY_KEY";
+            string key = "Translator#Key2021";
             CsSecurityUtils.SecureCredStorageUtil sec = new CsSecurityUtils.SecureCredStorageUtil(key, env);
 
             // Retrieve the encrypted data from the configuration
@@ -66,7 +66,7 @@ namespace DrareLix
 
             var consumer = new A360.Identity.A360DesktopConsumer(oauthKey, oauthSecret);
 
-            var form = new LoginForm(consumer, prof);
+            var form = new LoginForm();
             form.ShowDialog();
             // Cancelling or failing login leaves IsLoggedIn false, so the next command will prompt
             // again.
@@ -90,16 +90,16 @@ namespace DrareLix
             if (file == string.Empty) return;
 
             UnitType unitType = getUnitType();
-            // kUnknown means the user cancelled the unit prompt.
-            if (unitType == UnitType.kUnknown) return;
+            // None means the user cancelled the unit prompt.
+            if (unitType == UnitType.None) return;
             // A .tin file is treated as a surface job; any other accepted extension (.gpk) becomes
             // a COGO job.
             var ext = Path.GetExtension(file).ToLower();
-            JobType jobType = JobType.kGeoPakCogoToCivil;
+            JobType jobType = JobType.ImportCOGOFromGEOPAK;
             SurfaceImporterSettings surfaceImportSettings = new SurfaceImporterSettings();
             if (ext == ".tin")
             {
-                jobType = JobType.kGeoPakSurfaceToCivil;
+                jobType = JobType.ImportSurfaceFromGEOPAK;
                 if (!getSurfaceImporterSettings(ref surfaceImportSettings))
                 {
                     return; // the user cancelled operation
@@ -124,17 +124,16 @@ namespace DrareLix
             if (file == string.Empty) return;
 
             UnitType unitType = getUnitType();
-            if (unitType == UnitType.kUnknown) return;
+            if (unitType == UnitType.None) return;
             var ext = Path.GetExtension(file).ToLower();
-            // Unlike the older command, this uses the clientized COGO job type and also sends the
-            // encrypted full path. The md5 is left empty.
-            JobType jobType = JobType.kGeoPakCogoToCivilClientized;
+            // Unlike the older command, this also sends the encrypted full path. The md5 is left
+            // empty.
+            JobType jobType = JobType.ImportCOGOFromGEOPAK;
             SurfaceImporterSettings surfaceImportSettings = new SurfaceImporterSettings();
-            // Surface files still use the regular surface job type; only the COGO case differs
-            // between the two GEOPAK commands.
+            // Both GEOPAK commands use the same job types; only the client file record differs.
             if (ext == ".tin")
             {
-                jobType = JobType.kGeoPakSurfaceToCivil;
+                jobType = JobType.ImportSurfaceFromGEOPAK;
                 if (!getSurfaceImporterSettings(ref surfaceImportSettings))
                 {
                     return; // the user cancelled operation
@@ -161,14 +160,14 @@ namespace DrareLix
             string file = Utilities.GetSingleFile("InRoads Files (*.dtm, *.alg)|*.dtm;*.alg");
             if (file == string.Empty) return;
             UnitType unitType = getUnitType();
-            if (unitType == UnitType.kUnknown) return;
+            if (unitType == UnitType.None) return;
             var ext = Path.GetExtension(file).ToLower();
-            JobType jobType = JobType.kInRoadsCogoToCivil;
+            JobType jobType = JobType.ImportCOGOFromInRoads;
             SurfaceImporterSettings surfaceImportSettings = new SurfaceImporterSettings();
             // A .dtm file is a surface job; .alg falls through as a COGO job.
             if (ext == ".dtm")
             {
-                jobType = JobType.kInRoadsSurfaceToCivil;
+                jobType = JobType.ImportSurfaceFromInRoads;
                 if (!getSurfaceImporterSettings(ref surfaceImportSettings))
                 {
                     return; // the user cancelled operation
@@ -191,12 +190,12 @@ namespace DrareLix
             if (!IsLoggedIn && !Login()) { return; }
             string file = Utilities.GetSingleFile("Civil3D Files (*.dwg)|*.dwg");
             if (file == string.Empty) return;
-            // Export jobs send kUnknown as the unit type and default surface settings, because no
+            // Export jobs send None as the unit type and default surface settings, because no
             // unit prompt or surface dialog is shown.
             JobSettings setting = new JobSettings
             {
-                JobType = JobType.kCivilToGeopak,
-                UnitType = UnitType.kUnknown,
+                JobType = JobType.ExportToGEOPAK,
+                UnitType = UnitType.None,
                 SurfaceImporterSettings = new SurfaceImporterSettings(),
                 Description = Utilities.GetEncryptedText(Path.GetFileName(file))
             };
@@ -212,8 +211,8 @@ namespace DrareLix
             if (file == string.Empty) return;
             JobSettings setting = new JobSettings
             {
-                JobType = JobType.kCivilToInRoads,
-                UnitType = UnitType.kUnknown,
+                JobType = JobType.ExportToInRoads,
+                UnitType = UnitType.None,
                 SurfaceImporterSettings = new SurfaceImporterSettings(),
                 Description = Utilities.GetEncryptedText(Path.GetFileName(file))
             };
@@ -236,12 +235,12 @@ namespace DrareLix
 
         /// <summary>
         /// Accepts "imperial", "i", "metric" or "m" in any case and keeps prompting on any other
-        /// text. Returns kUnknown if the user cancels or escapes the prompt.
+        /// text. Returns None if the user cancels or escapes the prompt.
         /// </summary>
         private static UnitType getUnitType()
         {
             // prompt for the unit type
-            UnitType returnType = UnitType.kUnknown;
+            UnitType returnType = UnitType.None;
             var AcPrompt = new PromptStringOptions("\nInput unit type(Imperial or Metric):");
             AcPrompt.DefaultValue = _defaultUnitstring;
             // With an empty default, pressing Enter returns an empty string, which counts as
@@ -251,19 +250,19 @@ namespace DrareLix
             var acEditor = acDocument.Editor;
             PromptResult unitPromptResult = acEditor.GetString(AcPrompt);
             string inputResult = string.Empty;
-            // Any non-OK status, such as Cancel, leaves returnType as kUnknown.
+            // Any non-OK status, such as Cancel, leaves returnType as None.
             while (unitPromptResult.Status == PromptStatus.OK)
             {
                 inputResult = unitPromptResult.StringResult.ToLower();
                 if ((inputResult == "imperial") || (inputResult == "i"))
                 {
-                    returnType = UnitType.kImperial;
+                    returnType = UnitType.Imperial;
                     _defaultUnitstring = "i";
                     break;
                 }
                 else if ((inputResult == "metric") || (inputResult == "m"))
                 {
-                    returnType = UnitType.kMetric;
+                    returnType = UnitType.Metric;
                     _defaultUnitstring = "m";
                     break;
                 }

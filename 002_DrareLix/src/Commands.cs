@@ -38,18 +38,18 @@ namespace DrareLix
                 return;
 
             UnitType unit = getUnitType();
-            if (UnitType.NA == unit)
+            if (UnitType.None == unit)
             {
                 return;
             }
 
-            // Any extension other than ".tin" is sent as a multi-file COGO job; the comparison is
+            // Any extension other than ".tin" is sent as a COGO job; the comparison is
             // lower-cased so ".TIN" also matches.
             string extension1 = System.IO.Path.GetExtension(_sourceFilePath).ToLower();
-            JobType jobType = JobType.MultipleGeoPakCogoToCivil;
+            JobType jobType = JobType.ImportCOGOFromGEOPAK;
             if (extension1 == ".tin")
             {
-                jobType = JobType.GeoPakSurfaceToCivil;
+                jobType = JobType.ImportSurfaceFromGEOPAK;
             }
 
             // Only this GEOPAK path attaches a client file record; the path is stored encrypted
@@ -79,17 +79,17 @@ namespace DrareLix
                 return;
 
             UnitType unit = getUnitType();
-            if (UnitType.NA == unit)
+            if (UnitType.None == unit)
             {
                 return;
             }
 
             // Any extension other than ".dtm" is treated as an InRoads COGO job.
             string extension1 = System.IO.Path.GetExtension(_sourceFilePath).ToLower();
-            JobType jobType = JobType.InRoadsCogoToCivil;
+            JobType jobType = JobType.ImportCOGOFromInRoads;
             if (extension1 == ".dtm")
             {
-                jobType = JobType.InRoadsSurfaceToCivil;
+                jobType = JobType.ImportSurfaceFromInRoads;
             }
 
             // assemble jobSetting.
@@ -131,8 +131,7 @@ namespace DrareLix
         }
 
         /// <summary>
-        /// Returns an empty string for JobType.None or any type not listed. Both COGO variants
-        /// share one label.
+        /// Returns an empty string for JobType.InvalidType or any type not listed.
         /// </summary>
         public static string ConvertJobTypeToString(JobType jobType)
         {
@@ -140,29 +139,24 @@ namespace DrareLix
 
             switch (jobType)
             {
-                case JobType.GeoPakSurfaceToCivil:
+                case JobType.ImportSurfaceFromGEOPAK:
                     jobDesc = Resource.JobMonitor_JobType_GeoPakSurfaceToCivil;
                     break;
-                case JobType.GeoPakCogoToCivil:
-                    jobDesc = Resource.JobMonitor_JobType_GeoPakCogoToCivil;
-                    break;
-                // Shown with the single-file GEOPAK COGO label, so the monitor does not
-                // distinguish them.
-                case JobType.MultipleGeoPakCogoToCivil:
+                case JobType.ImportCOGOFromGEOPAK:
                     jobDesc = Resource.JobMonitor_JobType_GeoPakCogoToCivil;
                     break;
 
-                case JobType.InRoadsSurfaceToCivil:
+                case JobType.ImportSurfaceFromInRoads:
                     jobDesc = Resource.JobMonitor_JobType_InRoadsSurfaceToCivil;
                     break;
-                case JobType.InRoadsCogoToCivil:
+                case JobType.ImportCOGOFromInRoads:
                     jobDesc = Resource.JobMonitor_JobType_InRoadsCogoToCivil;
                     break;
 
-                case JobType.CivilToGeopak:
+                case JobType.ExportToGEOPAK:
                     jobDesc = Resource.JobMonitor_JobType_CivilToGeopak;
                     break;
-                case JobType.CivilToInRoads:
+                case JobType.ExportToInRoads:
                     jobDesc = Resource.JobMonitor_JobType_CivilToInRoads;
                     break;
             }
@@ -175,8 +169,7 @@ namespace DrareLix
         }
 
         /// <summary>
-        /// Maps by file type alone. Unlike the import paths, ".gpk" maps to the single-file COGO
-        /// type, so the label can differ from the job actually submitted for the same file.
+        /// Maps by file type alone, to the same types that the import and export paths submit.
         /// </summary>
         private static JobType GetJobType()
         {
@@ -184,23 +177,23 @@ namespace DrareLix
             {
                 case SourceFileType.dwg:
                     if (_exportToInroads == true)
-                        return JobType.CivilToInRoads;
+                        return JobType.ExportToInRoads;
 
-                    return JobType.CivilToGeopak;
+                    return JobType.ExportToGEOPAK;
                 case SourceFileType.dtm:
-                    return JobType.InRoadsSurfaceToCivil;
+                    return JobType.ImportSurfaceFromInRoads;
 
                 case SourceFileType.alg:
-                    return JobType.InRoadsCogoToCivil;
+                    return JobType.ImportCOGOFromInRoads;
 
                 case SourceFileType.gpk:
-                    return JobType.GeoPakCogoToCivil;
+                    return JobType.ImportCOGOFromGEOPAK;
 
                 case SourceFileType.tin:
-                    return JobType.GeoPakSurfaceToCivil;
+                    return JobType.ImportSurfaceFromGEOPAK;
             }
 
-            return JobType.None;
+            return JobType.InvalidType;
         }
 
         public static void BelretecExportToGEOPAK()
@@ -212,8 +205,8 @@ namespace DrareLix
             // here.
             JobSettings jobSetting = new JobSettings
             {
-                JobType = JobType.CivilToGeopak,
-                UnitType = UnitType.NA,
+                JobType = JobType.ExportToGEOPAK,
+                UnitType = UnitType.None,
                 SurfaceImporterSettings = new SurfaceImporterSettings(),
                 Description = Utilities.GetEncryptedText(System.IO.Path.GetFileName(_sourceFilePath)),
             };
@@ -228,8 +221,8 @@ namespace DrareLix
 
             JobSettings jobSetting = new JobSettings
             {
-                JobType = JobType.CivilToInRoads,
-                UnitType = UnitType.NA,
+                JobType = JobType.ExportToInRoads,
+                UnitType = UnitType.None,
                 SurfaceImporterSettings = new SurfaceImporterSettings(),
 
                 Description = Utilities.GetEncryptedText(System.IO.Path.GetFileName(_sourceFilePath)),

@@ -155,7 +155,7 @@ namespace DrareLix
                 var config = A360.Common.Config.GetA360Configuration();
 
                 var env = config.AppSettings.Settings["environment"].Value;
-                string key = "YOUR_SECURITY_KEY";
+                string key = "Translator#Key2021";
                 securityUtil = new CsSecurityUtils.SecureCredStorageUtil(key, env);
             }
             return securityUtil;

@@ -1,0 +1,158 @@
+using DrareLix.UI;
+using ForgeManager;
+using ForgeManager.Tests;
+using RenbeTo;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace DrareLix.Tests
+{
+    /// <summary>
+    /// The program's forms, shown under Xvfb and driven through their own controls.
+    /// </summary>
+    [Collection("service")]
+    public class FormsTests
+    {
+        readonly ServiceFixture service;
+
+        public FormsTests(ServiceFixture service)
+        {
+            this.service = service;
+        }
+
+        static T Find<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
+        }
+
+        static LoginForm PasteAddress(string address)
+        {
+            LoginForm form = new LoginForm();
+            form.Show();
+            Find<TextBox>(form, "textBox_Address").Text = address;
+            Find<Button>(form, "button_Ok").PerformClick();
+            return form;
+        }
+
+        [Fact]
+        public void LoginFormSignsInOnlyWithATokenInThePastedAddress()
+        {
+            BelretecForgeTokenManager tokens = BelretecForgeTokenManager.Instance;
+            try
+            {
+                LoginForm form = PasteAddress("http://127.0.0.1:80#access_token=pasted42&token_type=Bearer&expires_in=120");
+                Assert.True(form.IsLoggedIn);
+                Assert.False(form.Visible);
+                Assert.Equal("pasted42", tokens.AccessToken);
+                Assert.InRange(tokens.AccessTokenDueTime, DateTime.Now.AddSeconds(110), DateTime.Now.AddSeconds(120));
+
+                foreach (string address in new[] { "http://127.0.0.1:80#error=access_denied", "http://127.0.0.1:80/?access_token=x", "" })
+                {
+                    form = PasteAddress(address);
+                    Assert.False(form.IsLoggedIn);
+                    Assert.True(form.Visible);
+                    Assert.NotEmpty(Find<Label>(form, "label_Message").Text);
+                    form.Close();
+                }
+                Assert.Equal("pasted42", tokens.AccessToken);
+            }
+            finally
+            {
+                service.SignIn();
+            }
+        }
+
+        static List<ForgeJob> MyJobs()
+        {
+            return (List<ForgeJob>)BelretecForgeJobManager.Instance.GetMyJobs(DateTime.Now.AddDays(-1));
+        }
+
+        /// <summary>
+        /// Submits one file through CreateJobForm and gives back its job.
+        /// </summary>
+        ForgeJob Submit(string sourceName, JobType jobType, UnitType unitType)
+        {
+            string source = Path.Combine(service.Root, sourceName);
+            File.WriteAllBytes(source, new byte[] { 7, 8, 9 });
+            JobSettings settings = new JobSettings { JobType = jobType, UnitType = unitType, SurfaceImporterSettings = new SurfaceImporterSettings() };
+
+            CreateJobForm form = new CreateJobForm(new Dictionary<string, JobSettings> { { source, settings } });
+            form.Show();
+            Assert.Equal(Commands.ConvertJobTypeToString(jobType), Find<ListView>(form, "listView_Jobs").Items[0].SubItems[1].Text);
+            Find<Button>(form, "button_Submit").PerformClick();
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+            return MyJobs().Find(j => j.FileName == sourceName);
+        }
+
+        [Fact]
+        public void CreateJobFormSubmitsEachFileAsAJob()
+        {
+            ForgeJob job = Submit("north pad.tin", JobType.ImportSurfaceFromGEOPAK, UnitType.Metric);
+
+            Assert.NotNull(job);
+            Assert.Equal(JobType.ImportSurfaceFromGEOPAK, job.JobType);
+            Assert.Equal(UnitType.Metric, job.Metadata.Parameters.Settings.UnitType);
+            Assert.Contains(Directory.GetFiles(service.BucketFolder), f => job.Id.EndsWith("/" + Path.GetFileName(f)));
+        }
+
+        [Fact]
+        public void JobMonitorShowsJobsAsTheyRunAndDeletesTheSelected()
+        {
+            string urn = Submit("job1.gpk", JobType.ImportCOGOFromGEOPAK, UnitType.Imperial).Id;
+            Form host = new Form();
+            host.Controls.Add(new JobMonitor());
+            host.Show();
+            DataGridView grid = Find<DataGridView>(host, "dataGridView_Jobs");
+            DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Tag == urn);
+            Assert.Equal("job1.gpk", row.Cells[0].Value);
+            Assert.Equal("GeoPakCogoToCivil", row.Cells[1].Value);
+            Assert.Equal("InProgress", row.Cells[4].Value);
+
+            // The timer refreshes the states while the messages are pumped.
+            Assert.True(ServiceFixture.WaitFor(() => { Application.DoEvents(); return (string)row.Cells[4].Value == "Complete"; }));
+            Assert.Equal("Download...", row.Cells[5].Value);
+            Assert.NotEmpty((string)row.Cells[3].Value);
+            host.Refresh();
+
+            grid.ClearSelection();
+            row.Selected = true;
+            Find<Button>(host, "button_Delete").PerformClick();
+            Assert.DoesNotContain(grid.Rows.Cast<DataGridViewRow>(), r => (string)r.Tag == urn);
+            Assert.DoesNotContain(MyJobs(), j => j.Id == urn);
+            host.Close();
+        }
+
+        [Fact]
+        public void JobMonitorSettingsAreSavedAndReadBack()
+        {
+            JMCForm form = new JMCForm();
+            form.Show();
+            Assert.True(Find<RadioButton>(form, "RadioBtn_SpecifyTheDownloadFolder").Checked);
+            Assert.False(JMCForm.AutoDeleteJobIfDownloadComplete);
+            Find<RadioButton>(form, "RadioBtn_UseDefaultDownloadFolder").Checked = true;
+            Find<CheckBox>(form, "checkBox_AutoDeleteJobIfDownloadComplete").Checked = true;
+            Find<Button>(form, "JMC_Btn_Ok").PerformClick();
+
+            // The path is built with backslashes; the stand-in makes the missing folder.
+            Assert.True(File.Exists(Path.Combine(service.UserFolder, "Autodesk", "BentleyDEx.ini")));
+            Assert.Equal("1", JMCForm.GetConfiguration("UseDefaultDownloadFolder"));
+            Assert.True(JMCForm.AutoDeleteJobIfDownloadComplete);
+            Assert.Equal("C:\\", JMCForm.GetConfiguration("LastUsedPath"));
+
+            form = new JMCForm();
+            form.Show();
+            Assert.True(Find<RadioButton>(form, "RadioBtn_UseDefaultDownloadFolder").Checked);
+            Find<RadioButton>(form, "RadioBtn_SpecifyTheDownloadFolder").Checked = true;
+            Find<CheckBox>(form, "checkBox_AutoDeleteJobIfDownloadComplete").Checked = false;
+            Find<Button>(form, "JMC_Btn_Ok").PerformClick();
+
+            Assert.Equal("0", JMCForm.GetConfiguration("UseDefaultDownloadFolder"));
+            Assert.False(JMCForm.AutoDeleteJobIfDownloadComplete);
+            Assert.Single(File.ReadAllLines(Path.Combine(service.UserFolder, "Autodesk", "BentleyDEx.ini")), l => l.StartsWith("AutoDeleteJob="));
+        }
+    }
+}
