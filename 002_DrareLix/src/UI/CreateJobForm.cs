@@ -1,5 +1,6 @@
 using ForgeManager;
 using RenbeTo;
+using RenbeTo.Models;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -32,8 +33,8 @@ namespace DrareLix.UI
 
         /// <summary>
         /// Uploads each file, zipped under its object name, and creates a job for it with the
-        /// metadata that ForgeIndexJson.CreateForgeIndexJson also builds. A failed upload is shown
-        /// and its job is not created.
+        /// metadata of ForgeIndexJson.CreateForgeIndexJson and the file's own settings. A failed
+        /// upload is shown and its job is not created.
         /// </summary>
         private void button_Submit_Click(object sender, EventArgs e)
         {
@@ -50,19 +51,8 @@ namespace DrareLix.UI
                     continue;
                 }
 
-                JobMetadata jobMeta = new JobMetadata
-                {
-                    Timeout = 1800,
-                    Parameters = new JobParameters
-                    {
-                        FileName = ".zip",
-                        TwoLegged = false,
-                        Settings = job.Value,
-                        Input = urn,
-                        Version = CEDTVersions.curVersion
-                    },
-                    Statistics = new JobStatistics { UploadTime = 0 }
-                };
+                JobMetadata jobMeta = ForgeIndexJson.CreateForgeIndexJson(job.Value.JobType, zipFilePath, job.Value.UnitType, urn).Metadata.Parameters.DirectParams;
+                jobMeta.Parameters.Settings = job.Value;
                 BelretecForgeJobManager.Instance.CreateJob(urn, jobMeta, zipFilePath);
                 File.Delete(zipFilePath);
             }
