@@ -276,7 +276,7 @@ namespace DrareLix
         /// The settings are changed only when the dialog returns OK; on cancel they stay as passed
         /// in and false is returned.
         /// </summary>
-        private static bool getSurfaceImporterSettings(ref SurfaceImporterSettings settings)
+        internal static bool getSurfaceImporterSettings(ref SurfaceImporterSettings settings)
         {
             var surfaceSettingForm = new SurfaceImportSettingsForm();
 

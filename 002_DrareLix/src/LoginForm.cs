@@ -1,6 +1,5 @@
 using ForgeManager;
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -34,7 +33,7 @@ namespace DrareLix
         {
             try
             {
-                Process.Start(textBox_SignInUrl.Text);
+                Utilities.OpenWithSystem(textBox_SignInUrl.Text);
             }
             catch (Exception ex)
             {

@@ -143,6 +143,22 @@ namespace DrareLix
             return string.Empty;
         }
 
+        /// <summary>
+        /// Opens a folder or an address with the system's opener. Mono's shell execute opens
+        /// neither, so on Unix it goes to xdg-open.
+        /// </summary>
+        public static void OpenWithSystem(string target)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                Process.Start("xdg-open", "\"" + target + "\"");
+            }
+            else
+            {
+                Process.Start(target);
+            }
+        }
+
         private static CsSecurityUtils.SecureCredStorageUtil securityUtil = null;
         /// <summary>
         /// Created lazily once and cached, so the environment setting is read only on the first

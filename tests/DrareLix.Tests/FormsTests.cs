@@ -1,3 +1,4 @@
+using Autodesk.Forge.Client;
 using DrareLix.UI;
 using ForgeManager;
 using ForgeManager.Tests;
@@ -6,7 +7,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace DrareLix.Tests
@@ -124,6 +127,107 @@ namespace DrareLix.Tests
             Assert.DoesNotContain(grid.Rows.Cast<DataGridViewRow>(), r => (string)r.Tag == urn);
             Assert.DoesNotContain(MyJobs(), j => j.Id == urn);
             host.Close();
+        }
+
+        /// <summary>
+        /// Acts on the next dialog of type T once it shows, from a timer that its modal loop runs.
+        /// </summary>
+        static void WhenShown<T>(Action<T> act) where T : Form
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form != null)
+                {
+                    timer.Dispose();
+                    act(form);
+                }
+            };
+            timer.Start();
+        }
+
+        JObject Registration(string fileName)
+        {
+            string design = ApiClient.Base64Encode(MyJobs().Find(j => j.FileName == fileName).Id);
+            return JObject.Parse(File.ReadAllText(Path.Combine(service.Root, "service", "registrations", design + ".json")));
+        }
+
+        [Fact]
+        public void NewJobRegistersWhatItsDialogsAsk()
+        {
+            JobMonitor monitor = new JobMonitor();
+            string tin = Path.Combine(service.Root, "south pad.tin");
+            string dwg = Path.Combine(service.Root, "bridge.dwg");
+            File.WriteAllBytes(tin, new byte[] { 1, 2 });
+            File.WriteAllBytes(dwg, new byte[] { 3, 4 });
+
+            WhenShown<NewJobForm>(f => f.AcceptButton.PerformClick());
+            WhenShown<SurfaceImportSettingsForm>(f => f.CancelButton.PerformClick());
+            monitor.NewJob(tin);
+            Assert.DoesNotContain(MyJobs(), j => j.FileName == "south pad.tin");
+
+            WhenShown<NewJobForm>(f => { Find<RadioButton>(f, "radioButton_Metric").Checked = true; f.AcceptButton.PerformClick(); });
+            WhenShown<SurfaceImportSettingsForm>(f => { Find<CheckBox>(f, "checkBox_Points").Checked = false; Find<CheckBox>(f, "checkBox_Contours").Checked = true; f.AcceptButton.PerformClick(); });
+            WhenShown<CreateJobForm>(f => Find<Button>(f, "button_Submit").PerformClick());
+            monitor.NewJob(tin);
+            JToken settings = Registration("south pad.tin").SelectToken("registerType.__defaults__.directParams.parameters.settings");
+            Assert.Equal((int)JobType.ImportSurfaceFromGEOPAK, (int)settings["jobtype"]);
+            Assert.Equal((int)UnitType.Metric, (int)settings["unittype"]);
+            Assert.False((bool)settings["surfaceimportersettings"]["includepoints"]);
+            Assert.True((bool)settings["surfaceimportersettings"]["includecontours"]);
+
+            string jobDesc = null;
+            WhenShown<NewJobForm>(f => { Find<RadioButton>(f, "radioButton_InRoads").Checked = true; jobDesc = Find<Label>(f, "label_JobDesc").Text; f.AcceptButton.PerformClick(); });
+            WhenShown<CreateJobForm>(f => Find<Button>(f, "button_Submit").PerformClick());
+            monitor.NewJob(dwg);
+            Assert.Equal("CivilToInRoads", jobDesc);
+            Assert.Equal("alg", (string)Registration("bridge.dwg").SelectToken("registerType.__defaults__.export.to.type"));
+            monitor.Dispose();
+        }
+
+        static void ClickCell(DataGridView grid, DataGridViewRow row, int column)
+        {
+            typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new DataGridViewCellEventArgs(column, row.Index) });
+        }
+
+        [Fact]
+        public void JobMonitorDownloadsTheResultToTheSetFolderThenDeletesTheJobWhenAutoDeleteIsSet()
+        {
+            string urn = Submit("east pad.tin", JobType.ImportSurfaceFromGEOPAK, UnitType.Metric).Id;
+            string folder = Path.Combine(service.Root, "downloads");
+            string result = Path.Combine(folder, "east pad.dwg");
+            Directory.CreateDirectory(folder);
+            JMCForm.SaveConfiguration("LastUsedPath", folder);
+            JMCForm.SaveConfiguration("UseDefaultDownloadFolder", "1");
+            JMCForm.SaveConfiguration("AutoDeleteJob", "0");
+            try
+            {
+                Form host = new Form();
+                host.Controls.Add(new JobMonitor());
+                host.Show();
+                DataGridView grid = Find<DataGridView>(host, "dataGridView_Jobs");
+                DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Tag == urn);
+                Assert.True(ServiceFixture.WaitFor(() => { Application.DoEvents(); return (string)row.Cells[5].Value == "Download..."; }));
+
+                ClickCell(grid, row, 5);
+                Assert.True(ServiceFixture.WaitFor(() => { Application.DoEvents(); return (string)row.Cells[5].Value == "ReDownload..."; }));
+                Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes(result));
+                Assert.Equal(result, row.Cells[6].Tag);
+                Assert.Contains(MyJobs(), j => j.Id == urn);
+
+                JMCForm.SaveConfiguration("AutoDeleteJob", "1");
+                File.Delete(result);
+                ClickCell(grid, row, 5);
+                Assert.True(ServiceFixture.WaitFor(() => { Application.DoEvents(); return !grid.Rows.Contains(row); }));
+                Assert.True(File.Exists(result));
+                Assert.DoesNotContain(MyJobs(), j => j.Id == urn);
+                host.Close();
+            }
+            finally
+            {
+                File.Delete(Path.Combine(service.UserFolder, "Autodesk", "BentleyDEx.ini"));
+            }
         }
 
         [Fact]

@@ -3,7 +3,9 @@ using RenbeTo;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace DrareLix.UI
@@ -22,10 +24,12 @@ namespace DrareLix.UI
         private DataGridViewTextBoxColumn column_Status;
         private DataGridViewLinkColumn column_Result;
         private DataGridViewImageColumn column_View;
+        private Button button_NewJob;
         private Button button_Delete;
         private Button button_Settings;
         private Button button_About;
-        private Timer timer_Refresh;
+        private System.Windows.Forms.Timer timer_Refresh;
+        private List<ForgeJob> jobs = new List<ForgeJob>();
 
         public JobMonitor()
         {
@@ -40,7 +44,7 @@ namespace DrareLix.UI
         /// </summary>
         private void RefreshJobs()
         {
-            List<ForgeJob> jobs = (List<ForgeJob>)BelretecForgeJobManager.Instance.GetMyJobs(DateTime.Now.AddDays(-1));
+            jobs = (List<ForgeJob>)BelretecForgeJobManager.Instance.GetMyJobs(DateTime.Now.AddDays(-1));
 
             foreach (DataGridViewRow row in dataGridView_Jobs.Rows.Cast<DataGridViewRow>().ToList())
             {
@@ -102,6 +106,118 @@ namespace DrareLix.UI
             RefreshJobs();
         }
 
+        private void button_NewJob_Click(object sender, EventArgs e)
+        {
+            string file = Utilities.GetSingleFile("Source Files (*.tin, *.gpk, *.dtm, *.alg, *.dwg)|*.tin;*.gpk;*.dtm;*.alg;*.dwg");
+            if (file != string.Empty)
+            {
+                NewJob(file);
+            }
+        }
+
+        /// <summary>
+        /// Sets Commands' source file, asks what its job needs and submits it through
+        /// Commands.DoUploadSourceFile. Cancel in any dialog submits nothing.
+        /// </summary>
+        public void NewJob(string file)
+        {
+            string extension = Path.GetExtension(file).TrimStart('.').ToLower();
+            Commands._sourceFilePath = file;
+            Commands._sourceFileType = Enum.GetNames(typeof(SourceFileType)).Contains(extension) ? (SourceFileType)Enum.Parse(typeof(SourceFileType), extension) : SourceFileType.none;
+            if (new NewJobForm().ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+            if ((Commands._sourceFileType == SourceFileType.tin || Commands._sourceFileType == SourceFileType.dtm) &&
+                !CivilEngineeringDataTranslatorCommands.getSurfaceImporterSettings(ref Commands._surfaceSettings))
+            {
+                return;
+            }
+
+            Commands.DoUploadSourceFile();
+            RefreshJobs();
+        }
+
+        /// <summary>
+        /// The Result link downloads a complete job's result; the View icon opens the folder of
+        /// the downloaded file.
+        /// </summary>
+        private void dataGridView_Jobs_CellClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex < 0)
+            {
+                return;
+            }
+            DataGridViewRow row = dataGridView_Jobs.Rows[e.RowIndex];
+            string result = (string)row.Cells[column_Result.Index].Value;
+            if (e.ColumnIndex == column_Result.Index && !string.IsNullOrEmpty(result) && result != Resource.JobMonitor_Message_Downloading)
+            {
+                string folder = JMCForm.GetConfiguration("LastUsedPath");
+                if (JMCForm.GetConfiguration("UseDefaultDownloadFolder") != "1")
+                {
+                    FolderBrowserDialog dlg = new FolderBrowserDialog();
+                    dlg.SelectedPath = folder;
+                    if (dlg.ShowDialog() != DialogResult.OK)
+                    {
+                        row.Cells[column_Result.Index].Value = Resource.JobMonitor_Message_DownloadCanceled;
+                        return;
+                    }
+                    folder = dlg.SelectedPath;
+                }
+                Download((string)row.Tag, folder);
+            }
+            else if (e.ColumnIndex == column_View.Index)
+            {
+                string folder = Path.GetDirectoryName((string)row.Cells[column_View.Index].Tag);
+                string message = Resource.JobMonitor_Message_Path_Not_Exist;
+                try
+                {
+                    if (Directory.Exists(folder))
+                    {
+                        Utilities.OpenWithSystem(folder);
+                        return;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // The system has no opener, or it did not start.
+                    message = ex.Message;
+                }
+                MessageBox.Show(message, Resource.JobMonitor_Column_View, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+        }
+
+        /// <summary>
+        /// Downloads the job's result into the folder off the UI thread, named from the job's file
+        /// with the export type, and then deletes the job when JMCForm's auto-delete is set.
+        /// </summary>
+        private void Download(string jobId, string folder)
+        {
+            ForgeJob job = jobs.Find((p) => { return p.Id == jobId; });
+            DataGridViewRow row = dataGridView_Jobs.Rows.Cast<DataGridViewRow>().First((p) => { return (string)p.Tag == jobId; });
+            string path = Path.Combine(folder, Path.GetFileNameWithoutExtension(job.FileName) + "." + JobTypeUtil.GetTranslatorOutputFileType(job.JobType));
+            row.Cells[column_Result.Index].Value = Resource.JobMonitor_Message_Downloading;
+            ThreadPool.QueueUserWorkItem((state) =>
+            {
+                bool downloaded = BelretecForgeJobManager.Instance.DownloadManifest(job.Id, job.Result, path);
+                BeginInvoke((MethodInvoker)(() =>
+                {
+                    row.Cells[column_Result.Index].Value = downloaded ? Resource.JobMonitor_Message_ReDownload : Resource.JobMonitor_Message_DownloadFailed;
+                    if (!downloaded)
+                    {
+                        return;
+                    }
+                    row.Cells[column_View.Index].Value = Resource.Lookup.ToBitmap();
+                    row.Cells[column_View.Index].Tag = path;
+                    if (JMCForm.AutoDeleteJobIfDownloadComplete)
+                    {
+                        BelretecForgeJobManager.Instance.DeleteJobs(new List<string> { job.Id });
+                        RefreshJobs();
+                    }
+                }));
+            });
+        }
+
         private void button_Delete_Click(object sender, EventArgs e)
         {
             List<string> selectedJobs = dataGridView_Jobs.SelectedRows.Cast<DataGridViewRow>().Select((p) => (string)p.Tag).ToList();
@@ -151,7 +267,7 @@ namespace DrareLix.UI
             this.column_Status = new DataGridViewTextBoxColumn();
             this.column_Result = new DataGridViewLinkColumn();
             this.column_View = new DataGridViewImageColumn();
-            this.timer_Refresh = new Timer();
+            this.timer_Refresh = new System.Windows.Forms.Timer();
             this.SuspendLayout();
 
             this.column_JobName.HeaderText = Resource.JobMonitor_Column_JobName;
@@ -178,11 +294,13 @@ namespace DrareLix.UI
             this.dataGridView_Jobs.ReadOnly = true;
             this.dataGridView_Jobs.RowHeadersVisible = false;
             this.dataGridView_Jobs.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            this.dataGridView_Jobs.CellClick += new DataGridViewCellEventHandler(this.dataGridView_Jobs_CellClick);
 
+            this.button_NewJob = AddButton("button_NewJob", "New Job...", this.button_NewJob_Click);
             this.button_Delete = AddButton("button_Delete", "Delete", this.button_Delete_Click);
             this.button_Settings = AddButton("button_Settings", "Settings...", this.button_Settings_Click);
             this.button_About = AddButton("button_About", "About...", this.button_About_Click);
-            panel_Buttons.Controls.AddRange(new Control[] { this.button_Delete, this.button_Settings, this.button_About });
+            panel_Buttons.Controls.AddRange(new Control[] { this.button_NewJob, this.button_Delete, this.button_Settings, this.button_About });
             panel_Buttons.Dock = DockStyle.Bottom;
             panel_Buttons.Height = 34;
 
