@@ -4,6 +4,8 @@
 #   bash run.sh service   the same install and build, then starts the service stand-in
 #   bash run.sh start     the same, then the service stand-in and the program (under xvfb-run
 #                         when there is no display); the service stops with the program
+#   bash run.sh plugin    the same as start, with the CAD host example and the plug-in in place
+#                         of the program
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -38,15 +40,19 @@ run_tests() {
     return $rc
 }
 
+# Starts the service stand-in in the background (its log in the temp folder), then runs
+# "mono <args>" on the display, or under xvfb-run when there is none; the service stops with it.
+with_service() {
+    mono stubs/ForgeService/bin/Release/net48/ForgeService.exe >"${TMPDIR:-/tmp}/forge-standin.log" 2>&1 &
+    service=$!
+    trap 'kill $service' EXIT
+    if [ -n "${DISPLAY:-}" ]; then mono "$@"; else xvfb-run -a -s "-screen 0 1280x900x24" mono "$@"; fi
+}
+
 case "${1:-}" in
     test) setup; build; run_tests ;;
     service) setup; build; exec mono stubs/ForgeService/bin/Release/net48/ForgeService.exe ;;
-    start)
-        setup; build
-        mono stubs/ForgeService/bin/Release/net48/ForgeService.exe &
-        service=$!
-        trap 'kill $service' EXIT
-        program=002_DrareLix/bin/Release/net48/DrareLix.exe
-        if [ -n "${DISPLAY:-}" ]; then mono "$program"; else xvfb-run -a -s "-screen 0 1280x900x24" mono "$program"; fi ;;
-    *) echo "usage: bash run.sh test|service|start" >&2; exit 2 ;;
+    start) setup; build; with_service 002_DrareLix/bin/Release/net48/DrareLix.exe ;;
+    plugin) setup; build; with_service stubs/AutoCAD/Host/bin/Release/net48/Host.exe stubs/AutoCAD/Host/bin/Release/net48/DrareLix.exe ;;
+    *) echo "usage: bash run.sh test|service|start|plugin" >&2; exit 2 ;;
 esac

@@ -27,7 +27,7 @@ namespace DrareLix.Tests
             this.service = service;
         }
 
-        static T Find<T>(Form form, string name) where T : Control
+        internal static T Find<T>(Form form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true)[0];
         }
@@ -132,7 +132,7 @@ namespace DrareLix.Tests
         /// <summary>
         /// Acts on the next dialog of type T once it shows, from a timer that its modal loop runs.
         /// </summary>
-        static void WhenShown<T>(Action<T> act) where T : Form
+        internal static void WhenShown<T>(Action<T> act) where T : Form
         {
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
