@@ -33,17 +33,18 @@ namespace Autodesk.AutoCAD.Host
                 .ToDictionary(m => m.GetCustomAttribute<CommandMethodAttribute>().GlobalName, StringComparer.OrdinalIgnoreCase);
             applications.ForEach(a => a.Initialize());
 
-            string name;
-            while ((name = ReadLine("Command: ")) != null && !name.Trim().Equals("QUIT", StringComparison.OrdinalIgnoreCase))
+            string line;
+            while ((line = ReadLine("Command: ")) != null && !line.Trim().Equals("QUIT", StringComparison.OrdinalIgnoreCase))
             {
+                string name = line.Trim();
                 MethodInfo command;
-                if (name.Trim().Length == 0)
+                if (name.Length == 0)
                 {
                     continue;
                 }
-                if (!commands.TryGetValue(name.Trim(), out command))
+                if (!commands.TryGetValue(name, out command))
                 {
-                    Console.WriteLine("Unknown command \"{0}\". Commands: {1}", name.Trim(), string.Join(", ", commands.Keys));
+                    Console.WriteLine("Unknown command \"{0}\". Commands: {1}", name, string.Join(", ", commands.Keys));
                     continue;
                 }
                 try
@@ -52,7 +53,7 @@ namespace Autodesk.AutoCAD.Host
                 }
                 catch (TargetInvocationException ex)
                 {
-                    Console.WriteLine("{0} failed: {1}", name.Trim(), ex.InnerException.Message);
+                    Console.WriteLine("{0} failed: {1}", name, ex.InnerException.Message);
                 }
             }
 
