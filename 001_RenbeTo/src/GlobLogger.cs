@@ -39,8 +39,8 @@ namespace RenbeTo
                     // Keeps only the simple assembly name, the part of FullName before the first
                     // comma.
                     string path = fullName.Split(',')[0];
-                    // The timestamp uses hh, a 12-hour clock with no AM/PM marker.
-                    log.WriteLine(string.Format("{0} [{1}] : {2}", DateTime.Now.ToString("yyyyMMddhhmmss:"), path, txt));
+                    // The timestamp uses HH, a 24-hour clock, so entries sort in time order.
+                    log.WriteLine(string.Format("{0} [{1}] : {2}", DateTime.Now.ToString("yyyyMMddHHmmss:"), path, txt));
                 }
             }
             catch (Exception ex)
