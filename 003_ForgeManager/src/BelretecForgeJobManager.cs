@@ -111,7 +111,7 @@ namespace ForgeManager
             {
                 PostBucketsPayload bucketPostInfo = new PostBucketsPayload(bucketName, null, PostBucketsPayload.PolicyKeyEnum.Temporary);
 
-                bucketsApi.CreateBucketAsync(bucketPostInfo);
+                bucketsApi.CreateBucketAsync(bucketPostInfo).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
@@ -180,7 +180,10 @@ namespace ForgeManager
                     forgeJob.UpdatedAt = DateTime.Now;
                 }
 
-                updatedJobs.Add(forgeJob);
+                if (forgeJob != null)
+                {
+                    updatedJobs.Add(forgeJob);
+                }
             }
 
             return updatedJobs;
@@ -293,7 +296,7 @@ namespace ForgeManager
                                       string design,
                                       string destFileName)
         {
-            string urn = Path.Combine(serverInputFolder, Path.GetFileName(filePath));
+            string urn = Path.Combine(serverInputFolder, design, destFileName);
 
             string subFolder = Path.Combine(serverInputFolder, design);
             if (!Directory.Exists(subFolder))
@@ -368,7 +371,7 @@ namespace ForgeManager
             string subFolder = Path.Combine(serverOutputFolder, ApiClient.Base64Encode(design));
             if (Directory.Exists(subFolder))
             {
-                Directory.Delete(subFolder);
+                Directory.Delete(subFolder, true);
             }
         }
 
@@ -436,8 +439,8 @@ namespace ForgeManager
 
                     if (runningLocalServer)
                     {
-                        Directory.Delete(Path.Combine(serverInputFolder, design));
-                        Directory.Delete(Path.Combine(serverOutputFolder, design));
+                        Directory.Delete(Path.Combine(serverInputFolder, ApiClient.Base64Encode(design)), true);
+                        Directory.Delete(Path.Combine(serverOutputFolder, ApiClient.Base64Encode(design)), true);
                     }
                 }
 

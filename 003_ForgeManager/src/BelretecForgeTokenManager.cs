@@ -170,7 +170,7 @@ namespace ForgeManager
 					if (MyInfo != null)
 					{
 						// Cached once non-empty, so a later sign-in as another user still returns
-						// this value until it is cleared.
+						// this value until RefreshProfile clears it.
 						_emailId = ((string)MyInfo.emailId);
 					}
 				}
@@ -189,13 +189,14 @@ namespace ForgeManager
 		/// <exception cref="ApiException">Throw when http response error.</exception>
 		public void RefreshProfile()
 		{
-			// Replaces only the cached profile and user name. Id, email and picture values keep
-			// any earlier non-empty value, because their getters only fetch while empty. Unlike
-			// MyInfo, a failed request here throws to the caller.
+			// Replaces the cached profile and user name, and clears the id, email and picture
+			// values, so that their getters read them from the new profile. Unlike MyInfo, a
+			// failed request here throws to the caller.
 			InformationalApi infoApi = new InformationalApi(_threeLeggedApi.GetBasePath());
 			infoApi.Configuration.AccessToken = Instance.AccessToken;
 			_myInfo = infoApi.AboutMe();
 			_userName = (string)_myInfo.userName;
+			_me = _emailId = _profileImageSizeX40Url = _profileImageSizeX80Url = _profileImageSizeX360 = _profileImageSizeX360Url = null;
 		}
 
 		/// <summary>
@@ -355,18 +356,17 @@ namespace ForgeManager
 			// written, and the caller must not assume one exists.
 			try
 			{
-				System.Net.WebClient webClient = new System.Net.WebClient();
-				System.IO.Stream stream = webClient.OpenRead(imageUrl);
-				System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(stream);
-
-				if (null != bitmap)
+				using (System.Net.WebClient webClient = new System.Net.WebClient())
+				using (System.IO.Stream stream = webClient.OpenRead(imageUrl))
+				using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(stream))
 				{
-					bitmap.Save(filename, format);
-				}
+					if (null != bitmap)
+					{
+						bitmap.Save(filename, format);
+					}
 
-				stream.Flush();
-				stream.Close();
-				webClient.Dispose();
+					stream.Flush();
+				}
 			} 
 			catch
 			{

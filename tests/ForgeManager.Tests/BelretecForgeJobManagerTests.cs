@@ -1,9 +1,11 @@
+using Autodesk.Forge.Client;
 using RenbeTo;
 using RenbeTo.Models;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace ForgeManager.Tests
@@ -86,6 +88,50 @@ namespace ForgeManager.Tests
             Assert.Equal(JobState.Aborted, job.State);
             Assert.Null(job.Result);
             Assert.False(manager.DownloadManifest(urn, "anything", Path.Combine(service.Root, "plan.alg")));
+        }
+
+        static FieldInfo Field(string name)
+        {
+            return typeof(BelretecForgeJobManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+        }
+
+        /// <summary>
+        /// With RunningLocalServer, a job's files also lie in its folders on the local server.
+        /// </summary>
+        [Fact]
+        public void DeletingAJobOnTheLocalServerRemovesItsFolders()
+        {
+            string input = Path.Combine(service.Root, "local-in"), output = Path.Combine(service.Root, "local-out");
+            Dictionary<string, object> local = new Dictionary<string, object> { { "runningLocalServer", true }, { "serverInputFolder", input }, { "serverOutputFolder", output } };
+            Dictionary<string, object> saved = local.ToDictionary(f => f.Key, f => Field(f.Key).GetValue(manager));
+            try
+            {
+                foreach (KeyValuePair<string, object> f in local)
+                {
+                    Field(f.Key).SetValue(manager, f.Value);
+                }
+                string urn = Submit(JobType.ExportToGEOPAK, "local.dwg", new byte[] { 5 }, true);
+                string design = ApiClient.Base64Encode(urn);
+                Assert.True(File.Exists(Path.Combine(input, design, "input.zip")));
+                string results = Path.Combine(output, design);
+                Directory.CreateDirectory(results);
+                File.WriteAllText(Path.Combine(results, "manifest.json"), "{}");
+                manager.DeleteLocalFile(urn);
+                Assert.False(Directory.Exists(results));
+
+                Directory.CreateDirectory(results);
+                File.WriteAllText(Path.Combine(results, "manifest.json"), "{}");
+                Assert.True(manager.DeleteManifest(urn, true));
+                Assert.False(Directory.Exists(Path.Combine(input, design)));
+                Assert.False(Directory.Exists(results));
+            }
+            finally
+            {
+                foreach (KeyValuePair<string, object> f in saved)
+                {
+                    Field(f.Key).SetValue(manager, f.Value);
+                }
+            }
         }
 
         [Fact]

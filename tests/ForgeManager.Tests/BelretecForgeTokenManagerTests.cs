@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using Xunit;
 
 namespace ForgeManager.Tests
@@ -29,6 +31,32 @@ namespace ForgeManager.Tests
             Assert.False(tokens.IsLoggedIn());
 
             service.SignIn();
+        }
+
+        [Fact]
+        public void RefreshProfileReadsTheUserWhoSignedInSince()
+        {
+            BelretecForgeTokenManager tokens = BelretecForgeTokenManager.Instance;
+            string me = tokens.MyId;
+            string url = Environment.GetEnvironmentVariable("FORGE_STANDIN_URL");
+            Process other = ServiceFixture.Start(Path.Combine(service.Root, "other"), "another");
+            try
+            {
+                service.SignIn();
+                tokens.RefreshProfile();
+                Assert.Equal("another", tokens.UserName);
+                Assert.Equal("user-another", tokens.MyId);
+                Assert.Equal("another@localhost", tokens.EmailId);
+                Assert.StartsWith(Environment.GetEnvironmentVariable("FORGE_STANDIN_URL"), tokens.profileImageSizeX360Url);
+            }
+            finally
+            {
+                other.Kill();
+                Environment.SetEnvironmentVariable("FORGE_STANDIN_URL", url);
+                service.SignIn();
+                tokens.RefreshProfile();
+            }
+            Assert.Equal(me, tokens.MyId);
         }
     }
 }

@@ -25,6 +25,16 @@ namespace ForgeManager.Tests
             Directory.CreateDirectory(UserFolder);
             // Mono reads LocalApplicationData from XDG_DATA_HOME: userjobs.json goes there.
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", UserFolder);
+            service = Start(Path.Combine(Root, "service"), null);
+            SignIn();
+        }
+
+        /// <summary>
+        /// Starts a service stand-in on a free port, for the given user or the login name, and
+        /// points FORGE_STANDIN_URL at it.
+        /// </summary>
+        public static Process Start(string data, string user)
+        {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
@@ -33,13 +43,17 @@ namespace ForgeManager.Tests
 
             string exe = Path.Combine(Path.GetDirectoryName(typeof(ServiceFixture).Assembly.Location), "ForgeService.exe");
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
-            info.EnvironmentVariables["FORGE_STANDIN_DATA"] = Path.Combine(Root, "service");
+            info.EnvironmentVariables["FORGE_STANDIN_DATA"] = data;
             info.EnvironmentVariables["FORGE_STANDIN_DELAY"] = "2";
-            service = Process.Start(info);
+            if (user != null)
+            {
+                info.EnvironmentVariables["FORGE_STANDIN_USER"] = user;
+            }
+            Process service = Process.Start(info);
             service.OutputDataReceived += (s, e) => { };
             service.BeginOutputReadLine();
             Assert.True(WaitFor(() => Answers(url)), "the service stand-in did not start");
-            SignIn();
+            return service;
         }
 
         public string Root { get; private set; }
