@@ -66,13 +66,15 @@ namespace DrareLix
 
             var consumer = new A360.Identity.A360DesktopConsumer(oauthKey, oauthSecret);
 
-            var form = new LoginForm();
-            form.ShowDialog();
-            // Cancelling or failing login leaves IsLoggedIn false, so the next command will prompt
-            // again.
-            if (!form.IsLoggedIn)
+            using (var form = new LoginForm())
             {
-                return false;
+                form.ShowDialog();
+                // Cancelling or failing login leaves IsLoggedIn false, so the next command will
+                // prompt again.
+                if (!form.IsLoggedIn)
+                {
+                    return false;
+                }
             }
 
             // Set Required state for A360Manager
@@ -229,8 +231,10 @@ namespace DrareLix
         {
             Dictionary<string, JobSettings> jobCollection = new Dictionary<string, JobSettings> { { filePath, jobSetting } };
             // Display the InputDialogBox.
-            var form = new CreateJobForm(jobCollection);
-            form.ShowDialog();
+            using (var form = new CreateJobForm(jobCollection))
+            {
+                form.ShowDialog();
+            }
         }
 
         /// <summary>
@@ -278,21 +282,22 @@ namespace DrareLix
         /// </summary>
         internal static bool getSurfaceImporterSettings(ref SurfaceImporterSettings settings)
         {
-            var surfaceSettingForm = new SurfaceImportSettingsForm();
-
-            // show the dialog
-            if (surfaceSettingForm.ShowDialog() == DialogResult.OK)
+            using (var surfaceSettingForm = new SurfaceImportSettingsForm())
             {
-                // now that the user has clicked OK, store the settings
+                // show the dialog
+                if (surfaceSettingForm.ShowDialog() == DialogResult.OK)
+                {
+                    // now that the user has clicked OK, store the settings
 
-                settings.IncludePoints = surfaceSettingForm.PointsIncluded;
-                settings.IncludeTriangles = surfaceSettingForm.TrianglesIncluded;
-                settings.IncludeBreakLines = surfaceSettingForm.BreaklinesIncluded;
-                settings.IncludeBoudaries = surfaceSettingForm.BoundariesIncluded;
-                settings.IncludeContours = surfaceSettingForm.ContoursIncluded;
-                settings.CreateSnapshot = surfaceSettingForm.CreateSnapshot;
+                    settings.IncludePoints = surfaceSettingForm.PointsIncluded;
+                    settings.IncludeTriangles = surfaceSettingForm.TrianglesIncluded;
+                    settings.IncludeBreakLines = surfaceSettingForm.BreaklinesIncluded;
+                    settings.IncludeBoudaries = surfaceSettingForm.BoundariesIncluded;
+                    settings.IncludeContours = surfaceSettingForm.ContoursIncluded;
+                    settings.CreateSnapshot = surfaceSettingForm.CreateSnapshot;
 
-                return true;
+                    return true;
+                }
             }
             return false;
         }

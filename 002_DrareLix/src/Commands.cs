@@ -25,10 +25,12 @@ namespace DrareLix
             if (BelretecForgeTokenManager.Instance.IsLoggedIn() == true)
                 return true;
 
-            LoginForm loginForm = new LoginForm();
-            loginForm.ShowDialog();
-            if(loginForm.IsLoggedIn == false)
-                return false;
+            using (LoginForm loginForm = new LoginForm())
+            {
+                loginForm.ShowDialog();
+                if(loginForm.IsLoggedIn == false)
+                    return false;
+            }
             return true;
         }
       
@@ -233,8 +235,10 @@ namespace DrareLix
 
         public static void ShowAboutBox()
         {
-            UI.AboutBoxForm aboutForm = new UI.AboutBoxForm();
-            aboutForm.ShowDialog();
+            using (UI.AboutBoxForm aboutForm = new UI.AboutBoxForm())
+            {
+                aboutForm.ShowDialog();
+            }
         }
 
         /// <summary>
@@ -248,9 +252,10 @@ namespace DrareLix
                 { filePath , jobSetting }
             };
 
-            UI.CreateJobForm createJobForm = new UI.CreateJobForm(jobs);
-
-            createJobForm.ShowDialog();
+            using (UI.CreateJobForm createJobForm = new UI.CreateJobForm(jobs))
+            {
+                createJobForm.ShowDialog();
+            }
         }
 
         private static UnitType getUnitType()
@@ -285,15 +290,17 @@ namespace DrareLix
 
             UI.JobMonitor jobMonitor = new UI.JobMonitor();
 
-            UI.MainUi mainUi = new UI.MainUi();
-            // Clears the panel first so the monitor is its only child, then docks it to fill the
-            // dialog.
-            mainUi.mainPanel.Controls.Clear();
-            mainUi.mainPanel.AutoSize = true;
-            jobMonitor.AutoSize = true;
-            mainUi.mainPanel.Controls.Add(jobMonitor);
-            jobMonitor.Dock = DockStyle.Fill;
-            mainUi.ShowDialog();
+            using (UI.MainUi mainUi = new UI.MainUi())
+            {
+                // Clears the panel first so the monitor is its only child, then docks it to fill
+                // the dialog. Disposing the window disposes the monitor with it.
+                mainUi.mainPanel.Controls.Clear();
+                mainUi.mainPanel.AutoSize = true;
+                jobMonitor.AutoSize = true;
+                mainUi.mainPanel.Controls.Add(jobMonitor);
+                jobMonitor.Dock = DockStyle.Fill;
+                mainUi.ShowDialog();
+            }
         }
     }
 }

@@ -124,9 +124,12 @@ namespace DrareLix.UI
             string extension = Path.GetExtension(file).TrimStart('.').ToLower();
             Commands._sourceFilePath = file;
             Commands._sourceFileType = Enum.GetNames(typeof(SourceFileType)).Contains(extension) ? (SourceFileType)Enum.Parse(typeof(SourceFileType), extension) : SourceFileType.none;
-            if (new NewJobForm().ShowDialog() != DialogResult.OK)
+            using (NewJobForm newJobForm = new NewJobForm())
             {
-                return;
+                if (newJobForm.ShowDialog() != DialogResult.OK)
+                {
+                    return;
+                }
             }
             if ((Commands._sourceFileType == SourceFileType.tin || Commands._sourceFileType == SourceFileType.dtm) &&
                 !CivilEngineeringDataTranslatorCommands.getSurfaceImporterSettings(ref Commands._surfaceSettings))
