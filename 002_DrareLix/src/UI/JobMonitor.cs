@@ -158,14 +158,16 @@ namespace DrareLix.UI
                 string folder = JMCForm.GetConfiguration("LastUsedPath");
                 if (JMCForm.GetConfiguration("UseDefaultDownloadFolder") != "1")
                 {
-                    FolderBrowserDialog dlg = new FolderBrowserDialog();
-                    dlg.SelectedPath = folder;
-                    if (dlg.ShowDialog() != DialogResult.OK)
+                    using (FolderBrowserDialog dlg = new FolderBrowserDialog())
                     {
-                        row.Cells[column_Result.Index].Value = Resource.JobMonitor_Message_DownloadCanceled;
-                        return;
+                        dlg.SelectedPath = folder;
+                        if (dlg.ShowDialog() != DialogResult.OK)
+                        {
+                            row.Cells[column_Result.Index].Value = Resource.JobMonitor_Message_DownloadCanceled;
+                            return;
+                        }
+                        folder = dlg.SelectedPath;
                     }
-                    folder = dlg.SelectedPath;
                 }
                 Download((string)row.Tag, folder);
             }
@@ -235,7 +237,10 @@ namespace DrareLix.UI
 
         private void button_Settings_Click(object sender, EventArgs e)
         {
-            new JMCForm().ShowDialog();
+            using (JMCForm form = new JMCForm())
+            {
+                form.ShowDialog();
+            }
         }
 
         private void button_About_Click(object sender, EventArgs e)
