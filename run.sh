@@ -52,7 +52,7 @@ with_service() {
 case "${1:-}" in
     test) setup; build; run_tests ;;
     service) setup; build; exec mono stubs/ForgeService/bin/Release/net48/ForgeService.exe ;;
-    start) setup; build; with_service 002_DrareLix/bin/Release/net48/DrareLix.exe ;;
+    start) setup; build; with_service DrareLix/bin/Release/net48/DrareLix.exe ;;
     plugin) setup; build; with_service stubs/AutoCAD/Host/bin/Release/net48/Host.exe stubs/AutoCAD/Host/bin/Release/net48/DrareLix.exe ;;
     *) echo "usage: bash run.sh test|service|start|plugin" >&2; exit 2 ;;
 esac
