@@ -47,9 +47,9 @@ namespace DrareLix
 
             // Any extension other than ".tin" is sent as a COGO job; the comparison is
             // lower-cased so ".TIN" also matches.
-            string extension1 = System.IO.Path.GetExtension(_sourceFilePath).ToLower();
+            string extension = System.IO.Path.GetExtension(_sourceFilePath).ToLower();
             JobType jobType = JobType.ImportCOGOFromGEOPAK;
-            if (extension1 == ".tin")
+            if (extension == ".tin")
             {
                 jobType = JobType.ImportSurfaceFromGEOPAK;
             }
@@ -87,9 +87,9 @@ namespace DrareLix
             }
 
             // Any extension other than ".dtm" is treated as an InRoads COGO job.
-            string extension1 = System.IO.Path.GetExtension(_sourceFilePath).ToLower();
+            string extension = System.IO.Path.GetExtension(_sourceFilePath).ToLower();
             JobType jobType = JobType.ImportCOGOFromInRoads;
-            if (extension1 == ".dtm")
+            if (extension == ".dtm")
             {
                 jobType = JobType.ImportSurfaceFromInRoads;
             }
@@ -165,7 +165,7 @@ namespace DrareLix
             return jobDesc;
         }
 
-        public static string GetJogDesc()
+        public static string GetJobDesc()
         {
             return ConvertJobTypeToString(GetJobType());
         }

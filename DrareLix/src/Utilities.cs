@@ -16,7 +16,7 @@ namespace DrareLix
     {
 
         /// <summary>
-        /// Extract the archive file to the symbidic folder.
+        /// Extract the archive file to the specified folder.
         /// </summary>
         /// <param name="archiveFilenameIn"></param>
         /// <param name="outFolder"></param>
@@ -177,11 +177,11 @@ namespace DrareLix
             return securityUtil;
         }
 
-        internal static string GetDecryptedText(string plainText)
+        internal static string GetDecryptedText(string encryptedText)
         {
             var util = GetSecurityUtil();
 
-            return util.decrypt(plainText);
+            return util.decrypt(encryptedText);
         }
 
         internal static string GetEncryptedText(string plainText)

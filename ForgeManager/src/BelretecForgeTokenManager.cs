@@ -94,7 +94,7 @@ namespace ForgeManager
 		public string AuthenticationCode { get; set; }
 
 		private string _emailId;
-		private string _me;
+		private string _myId;
 		private string _userName = string.Empty;
 		private dynamic _myInfo;
 		private string _profileImageSizeX40Url;
@@ -145,16 +145,16 @@ namespace ForgeManager
 		{
 			get
 			{
-				if (string.IsNullOrEmpty(_me))
+				if (string.IsNullOrEmpty(_myId))
 				{
 					if (MyInfo != null)
 					{
 						// The id is stored lower-cased; compare against it case-insensitively or
 						// lower-case the other side.
-						_me = ((string)MyInfo.userId).ToLower();
+						_myId = ((string)MyInfo.userId).ToLower();
 					}
 				}
-				return _me;
+				return _myId;
 			}
 		}
 
@@ -196,7 +196,7 @@ namespace ForgeManager
 			infoApi.Configuration.AccessToken = Instance.AccessToken;
 			_myInfo = infoApi.AboutMe();
 			_userName = (string)_myInfo.userName;
-			_me = _emailId = _profileImageSizeX40Url = _profileImageSizeX80Url = _profileImageSizeX360 = _profileImageSizeX360Url = null;
+			_myId = _emailId = _profileImageSizeX40Url = _profileImageSizeX80Url = _profileImageSizeX360 = _profileImageSizeX360Url = null;
 		}
 
 		/// <summary>

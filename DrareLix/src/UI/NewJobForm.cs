@@ -26,7 +26,7 @@ namespace DrareLix.UI
             this.label_JobDesc.AutoSize = true;
             this.label_JobDesc.Location = new Point(16, 14);
             this.label_JobDesc.Name = "label_JobDesc";
-            this.label_JobDesc.Text = Commands.GetJogDesc();
+            this.label_JobDesc.Text = Commands.GetJobDesc();
 
             label_Question.AutoSize = true;
             label_Question.Location = new Point(16, 40);
@@ -73,7 +73,7 @@ namespace DrareLix.UI
         private void radioButton_InRoads_CheckedChanged(object sender, EventArgs e)
         {
             Commands._exportToInroads = radioButton_InRoads.Checked;
-            label_JobDesc.Text = Commands.GetJogDesc();
+            label_JobDesc.Text = Commands.GetJobDesc();
         }
 
         private void button_Ok_Click(object sender, EventArgs e)
