@@ -38,9 +38,9 @@ namespace RenbeTo
                     string fullName = Assembly.GetCallingAssembly().FullName;
                     // Keeps only the simple assembly name, the part of FullName before the first
                     // comma.
-                    string path = fullName.Split(',')[0];
+                    string assemblyName = fullName.Split(',')[0];
                     // The timestamp uses HH, a 24-hour clock, so entries sort in time order.
-                    log.WriteLine(string.Format("{0} [{1}] : {2}", DateTime.Now.ToString("yyyyMMddHHmmss:"), path, txt));
+                    log.WriteLine(string.Format("{0} [{1}] : {2}", DateTime.Now.ToString("yyyyMMddHHmmss:"), assemblyName, txt));
                 }
             }
             catch (Exception ex)
