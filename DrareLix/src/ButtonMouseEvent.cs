@@ -17,10 +17,10 @@ namespace DrareLix
         /// </summary>
         public static void OnMouseOver(object sender, EventArgs e)
         {
-            Button btn = (sender as Button);
+            Button btn = sender as Button;
             if (btn != null)
             {
-                (btn.FlatAppearance).BorderColor = buttonBorderFocused;
+                btn.FlatAppearance.BorderColor = buttonBorderFocused;
 
                 btn.BackColor = buttonFillFocused;
             }
@@ -28,10 +28,10 @@ namespace DrareLix
 
         public static void OnMouseLeave(object sender, EventArgs e)
         {
-            Button btn = (sender as Button);
+            Button btn = sender as Button;
             if (btn != null)
             {
-                (btn.FlatAppearance).BorderColor = buttonBorderNormal;
+                btn.FlatAppearance.BorderColor = buttonBorderNormal;
 
                 // A button that keeps focus after the pointer leaves gets the pressed fill instead
                 // of the normal fill, so focus stays visible.

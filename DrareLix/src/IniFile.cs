@@ -43,7 +43,7 @@ namespace DrareLix
             // Values longer than 255 characters are truncated to fit the 256-character buffer.
             StringBuilder temp = new StringBuilder(256);
             // A missing key or file yields an empty string, the default passed here.
-            int i = GetPrivateProfileString(Section, Key, "", temp, 256, this.path);
+            GetPrivateProfileString(Section, Key, "", temp, 256, this.path);
             return temp.ToString();
         }
     }

@@ -179,16 +179,12 @@ namespace DrareLix
 
         internal static string GetDecryptedText(string encryptedText)
         {
-            var util = GetSecurityUtil();
-
-            return util.decrypt(encryptedText);
+            return GetSecurityUtil().decrypt(encryptedText);
         }
 
         internal static string GetEncryptedText(string plainText)
         {
-            var util = GetSecurityUtil();
-
-            return util.encrypt(plainText);
+            return GetSecurityUtil().encrypt(plainText);
         }
     }
 }

@@ -321,7 +321,6 @@ namespace ForgeManager
             parameters.RegisterType.DefaultParameters.DirectParams = jobMeta;
             parameters.RegisterType.DefaultParameters.Export = new ExportTo() { To = new ToType() { Type = JobTypeUtil.GetTranslatorOutputFileType(jobMeta.Parameters.Settings.JobType) } };
 
-            string payload = JsonConvert.SerializeObject(parameters, Formatting.Indented, new JsonSerializerSettings() { });
             derivativesApi.CreateNewRegistration(parameters);
 
             if (runningLocalServer && File.Exists(zipFilePath))

@@ -171,7 +171,7 @@ namespace ForgeManager
 					{
 						// Cached once non-empty, so a later sign-in as another user still returns
 						// this value until RefreshProfile clears it.
-						_emailId = ((string)MyInfo.emailId);
+						_emailId = (string)MyInfo.emailId;
 					}
 				}
 				return _emailId;
@@ -214,7 +214,7 @@ namespace ForgeManager
 				{
 					if (MyInfo != null)
 					{
-						_userName = ((string)MyInfo.userName);
+						_userName = (string)MyInfo.userName;
 					}
 				}
 
@@ -236,7 +236,7 @@ namespace ForgeManager
 						dynamic images = MyInfo.profileImages;
 						if (images != null)
 						{
-							_profileImageSizeX40Url = ((string)images.sizeX40);
+							_profileImageSizeX40Url = (string)images.sizeX40;
 						}
 					}
 				}
@@ -258,7 +258,7 @@ namespace ForgeManager
 						dynamic images = MyInfo.profileImages;
 						if (images != null)
 						{
-							_profileImageSizeX80Url = ((string)images.sizeX80);
+							_profileImageSizeX80Url = (string)images.sizeX80;
 						}
 					}
 				}
@@ -289,7 +289,7 @@ namespace ForgeManager
 						dynamic images = MyInfo.profileImages;
 						if (images != null)
 						{
-							string url = ((string)images.sizeX360);
+							string url = (string)images.sizeX360;
 							if (url != null)
 							{
 								// Each attempt writes a new temp file: the user name plus a
@@ -325,7 +325,7 @@ namespace ForgeManager
 						dynamic images = MyInfo.profileImages;
 						if (images != null)
 						{
-							_profileImageSizeX360Url = ((string)images.sizeX360);
+							_profileImageSizeX360Url = (string)images.sizeX360;
 						}
 					}
 				}

@@ -18,8 +18,7 @@ namespace RenbeTo
             // constructor set.
             jsSettings.NullValueHandling = NullValueHandling.Ignore;
 
-            string content = string.Empty;
-            content = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented, jsSettings);
+            string content = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented, jsSettings);
             return WriteToJsonFile(content, jsonFile);
         }
 
@@ -31,9 +30,7 @@ namespace RenbeTo
         {
             try
             {
-                T obj = JsonConvert.DeserializeObject<T>(ReadJsonFile(jsonFile));
-
-                return obj;
+                return JsonConvert.DeserializeObject<T>(ReadJsonFile(jsonFile));
             }
             catch (Exception)
             {
@@ -48,9 +45,7 @@ namespace RenbeTo
         {
             try
             {
-                T obj = JsonConvert.DeserializeObject<T>(content);
-
-                return obj;
+                return JsonConvert.DeserializeObject<T>(content);
             }
             catch (Exception)
             {

@@ -108,8 +108,7 @@ namespace DrareLix.UI
             string ini_file_path =  user_home + "\\Autodesk\\BentleyDEx.ini";
             IniFile ini= new IniFile(ini_file_path);
             // Every key lives under the single section "Section".
-            string value = ini.IniReadValue("Section", key);
-            return value;
+            return ini.IniReadValue("Section", key);
         }
 
         /// <summary>

@@ -217,12 +217,11 @@ namespace RenbeTo.Models
                 Version = CEDTVersions.curVersion
             };
 
-            JobStatistics js1 = new JobStatistics() { UploadTime = 0 };
             JobMetadata jm = new JobMetadata
             {
                 Timeout = 1800,
                 Parameters = jp,
-                Statistics = js1
+                Statistics = new JobStatistics() { UploadTime = 0 }
             };
             // Replaces the JobMetadata created by the Parameters constructor.
             ij.Metadata.Parameters.DirectParams = jm;
