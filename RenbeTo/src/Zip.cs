@@ -1,4 +1,5 @@
 using ICSharpCode.SharpZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip.Compression;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,8 +36,7 @@ namespace RenbeTo
             try
             {
                 zipStream = new ZipOutputStream(File.Create(zipFilePath));
-                // 9 is the highest compression level.
-                zipStream.SetLevel(9);
+                zipStream.SetLevel(Deflater.BEST_COMPRESSION);
                 byte[] buffer = new byte[BUFFER_SIZE];
                 foreach (var fromFile in filePaths)
                 {
